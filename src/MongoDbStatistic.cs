@@ -98,13 +98,15 @@ namespace Logger
             // window covers 61 seconds. For example, 12:00:05.700 gives 11:59:05 to 12:00:05.
             DateTime min = new DateTime(last_success_operation.Date.Year, last_success_operation.Date.Month,
                                         last_success_operation.Date.Day, last_success_operation.Date.Hour,
-                                        last_success_operation.Date.Minute, last_success_operation.Date.Second).AddMinutes(-1);
+                                        last_success_operation.Date.Minute, last_success_operation.Date.Second,
+                                        last_success_operation.Date.Kind).AddMinutes(-1);
 
             // A Success entry logged later in the same second, such as 12:00:05.700, is above this
             // truncated max and is not counted.
             DateTime max = new DateTime(last_success_operation.Date.Year, last_success_operation.Date.Month,
                                         last_success_operation.Date.Day, last_success_operation.Date.Hour,
-                                        last_success_operation.Date.Minute, last_success_operation.Date.Second);
+                                        last_success_operation.Date.Minute, last_success_operation.Date.Second,
+                                        last_success_operation.Date.Kind);
 
             var queryDoc = Query.And(new[] { Query.EQ("Ip", ip),
                                              Query.EQ("Status", Status.Success),
