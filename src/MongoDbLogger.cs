@@ -43,10 +43,13 @@ namespace Logger
         /// <param name="id">Id of a log</param>
         public Log ReadLog(ObjectId id)
         {
-            // Throws NullReferenceException when no entry has this id, because log is null.
+            // Returns null when no entry has this id.
             var log = _logCollection.FindOneByIdAs<Log>(id);
 
-            log.Date = log.Date.ToLocalTime();
+            if (log != null)
+            {
+                log.Date = log.Date.ToLocalTime();
+            }
 
             return log;
         }

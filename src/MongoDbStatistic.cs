@@ -86,27 +86,27 @@ namespace Logger
         /// </summary>
         public long CountQueryInSecond(string ip)
         {
-            // Finds the newest Success entry of any address, not only the one given in ip. First()
-            // throws when the collection has no Success entry.
+            // Finds the newest Success entry of any address, not only the one given in ip.
             var query = _logCollection.FindAs<Log>(Query.And(new[] { Query.EQ("Status", Status.Success) }))
                                       .SetSortOrder(SortBy.Descending("Date"))
                                       .SetLimit(1);
 
-            Log last_success_operation = query.First();
+            Log last_success_operation = query.FirstOrDefault();
 
-            // Truncates the newest Success time to whole seconds and steps back one minute, so the
-            // window covers 61 seconds. For example, 12:00:05.700 gives 11:59:05 to 12:00:05.
+            if (last_success_operation == null)
+            {
+                return 0;
+            }
+
+            // Truncates the newest Success time to whole seconds and steps back one minute for the
+            // lower bound; the upper bound is that entry's own time. For example, 12:00:05.700 gives
+            // 11:59:05 to 12:00:05.700.
             DateTime min = new DateTime(last_success_operation.Date.Year, last_success_operation.Date.Month,
                                         last_success_operation.Date.Day, last_success_operation.Date.Hour,
                                         last_success_operation.Date.Minute, last_success_operation.Date.Second,
                                         last_success_operation.Date.Kind).AddMinutes(-1);
 
-            // A Success entry logged later in the same second, such as 12:00:05.700, is above this
-            // truncated max and is not counted.
-            DateTime max = new DateTime(last_success_operation.Date.Year, last_success_operation.Date.Month,
-                                        last_success_operation.Date.Day, last_success_operation.Date.Hour,
-                                        last_success_operation.Date.Minute, last_success_operation.Date.Second,
-                                        last_success_operation.Date.Kind);
+            DateTime max = last_success_operation.Date;
 
             var queryDoc = Query.And(new[] { Query.EQ("Ip", ip),
                                              Query.EQ("Status", Status.Success),

@@ -88,6 +88,7 @@ namespace Logger.Tests
             _logger.DeleteLog(deleted.Id);
 
             Assert.Equal(new[] { kept.Id }, Ids(_logger.ReadLogs(Start, Start)));
+            Assert.Null(_logger.ReadLog(deleted.Id));
         }
 
         [Fact]
@@ -124,7 +125,9 @@ namespace Logger.Tests
         [Fact]
         public void CountQueryInSecondCountsIpSuccessesInTheMinuteBeforeTheNewestSuccess()
         {
-            // The newest Success, of any address, is at 10:00:05.700: the window is 09:59:05 to 10:00:05.
+            Assert.Equal(0, _statistic.CountQueryInSecond("x"));
+
+            // The newest Success, of any address, is at 10:00:05.700: the window is 09:59:05 to 10:00:05.700.
             Write(Start.AddSeconds(5.7), Status.Success, "y");
             Write(Start.AddSeconds(-55), Status.Success, "x");
             Write(Start.AddSeconds(-55.1), Status.Success, "x");
@@ -133,7 +136,7 @@ namespace Logger.Tests
             Write(Start.AddSeconds(5), Status.Success, "x");
             Write(Start.AddSeconds(5.5), Status.Success, "x");
 
-            Assert.Equal(2, _statistic.CountQueryInSecond("x"));
+            Assert.Equal(3, _statistic.CountQueryInSecond("x"));
         }
 
         [Fact]
