@@ -114,9 +114,7 @@ namespace Logger
                                              Query.LTE("Date", max)
             });
 
-            var count = _logCollection.Count(queryDoc);
-
-            return count;
+            return _logCollection.Count(queryDoc);
         }
 
         /// <summary>
